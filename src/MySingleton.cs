@@ -8,7 +8,7 @@ using System.Threading.Tasks;
 public class MySingleton
 {
     private static MySingleton instance = null;
-    private const string BACKEND_ADDRESS = "https://api.backend.example/api";
+    private static string BACKEND_ADDRESS => Environment.GetEnvironmentVariable("BACKEND_ADDRESS") ?? "https://api.backend.example/api";
     private MySingleton() { }
 
     public static MySingleton Instance
@@ -52,6 +52,7 @@ public class MySingleton
     public void Logout()
     {
         Jwt = null;
+        StartedGameId = 0;
     }
 
     public bool IsLoggedIn()
@@ -139,13 +140,16 @@ public class MySingleton
         // When logged out, nothing is sent and no error is reported.
         if (IsLoggedIn())
         {
-            // StartedGameId stays 0 until a start succeeds, and Logout doesn't clear it, so a save
-            // can carry an earlier session's id.
+            // StartedGameId stays 0 until a start succeeds.
             var body = new SaveGameResultRequest(score, StartedGameId);
             var url = $"{BACKEND_ADDRESS}/game/save";
-
-            // This call isn't wrapped in a catch, so network and parse errors reach the caller.
-            await PostAsync<SaveGameResultRequest, object>(body, url);
+            try
+            {
+                await PostAsync<SaveGameResultRequest, object>(body, url);
+            }
+            catch
+            {
+            }
         }
     }
 
