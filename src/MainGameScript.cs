@@ -108,7 +108,7 @@ public class MainGameScript : UnityEngine.MonoBehaviour
 		{
 			AdditionalMulti = 1.45f;
 		}
-		if ( ScoreNow > 120 && ScoreNow <= 250 )
+		if ( ScoreNow > 120 )
 		{
 			AdditionalMulti = 1.5f;
 		}

@@ -54,7 +54,7 @@ public class GameTests
 	[InlineData( 101, 1.45f * 4 / 3 )]
 	[InlineData( 121, 1.5f * 4 / 3 )]
 	[InlineData( 250, 2f )]
-	[InlineData( 251, 4f / 3 )]
+	[InlineData( 251, 2f )]
 	public void DifficultyFollowsScoreBands( int Score, float Difficulty )
 	{
 		var Main = new GameObject( "Main" ).AddComponent<MainGameScript>();
