@@ -70,9 +70,9 @@ public class MySingleton
             {
                 // Converts base units to whole tokens, rounded to two places with banker's
                 // rounding, e.g. 2_567_000_000 gives 2.57 and 1_005_000_000 gives 1.00.
-                var requiredSooHigh = Math.Round(response.Balance.Value / 1_000_000_000, 2);
+                var balance = Math.Round(response.Balance.Value / 1_000_000_000, 2);
 
-                return (true, requiredSooHigh);
+                return (true, balance);
             }
             return (false, null);
         }
@@ -92,8 +92,8 @@ public class MySingleton
             if (response.Success && response.Tokens != null)
             {
                 // Same scaling as the balance, e.g. a fee of 500_000_000 gives 0.50.
-                var requiredSooHigh = Math.Round((decimal)response.Tokens / 1_000_000_000, 2);
-                return (true, requiredSooHigh);
+                var fee = Math.Round((decimal)response.Tokens / 1_000_000_000, 2);
+                return (true, fee);
             }
 
             return (false, null);
