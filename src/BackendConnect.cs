@@ -42,7 +42,7 @@ public class BackendConnect : UnityEngine.MonoBehaviour
 		UnityEngine.GameObject NewMessage = UnityEngine.GameObject.Instantiate( ExampleErrorMessage, ExampleErrorMessage.transform );
 		NewMessage.transform.parent = ExampleErrorMessage.transform.parent;
 		UnityEngine.Animator NewMessageAnimLink = NewMessage.GetComponent( typeof( UnityEngine.Animator ) ) as UnityEngine.Animator;
-		( ( NewMessage.transform.Find( "Text" ) ).GetComponent( typeof( TMPro.TMP_Text ) ) as TMPro.TMP_Text ).text = MessageString;
+		( NewMessage.transform.Find( "Text" ).GetComponent( typeof( TMPro.TMP_Text ) ) as TMPro.TMP_Text ).text = MessageString;
 		NewMessage.SetActive( true );
 		yield return new UnityEngine.WaitForSeconds( 0.4f );
 		yield return new UnityEngine.WaitForSeconds( ShowTime );
@@ -56,9 +56,7 @@ public class BackendConnect : UnityEngine.MonoBehaviour
 		{
 			LoginButtonPressable = false;
 			LoginAnimLink.SetBool( "WaitingForLogin", true );
-			System.ValueTuple<bool, string> LoginTupleResult = await MySingleton.Instance.Login( LoginInputLink.text, PasswordInputLink.text );
-			bool LoginResult = LoginTupleResult.Item1;
-			string LoginMessage = LoginTupleResult.Item2;
+			( bool LoginResult, string LoginMessage ) = await MySingleton.Instance.Login( LoginInputLink.text, PasswordInputLink.text );
 			if ( FirstTimeLogin )
 			{
 				LoginAnimLink.Play( "Logged" );
@@ -71,9 +69,7 @@ public class BackendConnect : UnityEngine.MonoBehaviour
 				UnityEngine.Debug.Log( "LOGIN - SUCCESS" );
 				IsLoggedIn = true;
 				NicknameTextLink.text = UnityEngine.PlayerPrefs.GetString( "Nickname" );
-				System.ValueTuple<bool, System.Nullable<System.Decimal>> BalanceTupleResult = await MySingleton.Instance.GetBalance();
-				bool BalanceResult = BalanceTupleResult.Item1;
-				System.Nullable<decimal> Balance = BalanceTupleResult.Item2;
+				( bool BalanceResult, decimal? Balance ) = await MySingleton.Instance.GetBalance();
 				if ( BalanceResult )
 				{
 					BalanceTextLink.text = Balance.ToString();
