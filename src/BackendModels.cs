@@ -17,7 +17,7 @@ public class LoginResponse
 public class StartGameResponse
 {
 	public bool Success { get; set; }
-	public System.Nullable<long> StartedGameId { get; set; }
+	public long? StartedGameId { get; set; }
 	public string Message { get; set; }
 }
 public class SaveGameResultRequest
@@ -33,10 +33,10 @@ public class SaveGameResultRequest
 public class GetBalanceResponse
 {
 	public bool Success { get; set; }
-	public System.Nullable<System.Decimal> Balance { get; set; }
+	public decimal? Balance { get; set; }
 }
 public class GetTokensRequiredForGameStartResponse
 {
 	public bool Success { get; set; }
-	public System.Nullable<System.Numerics.BigInteger> Tokens { get; set; }
+	public System.Numerics.BigInteger? Tokens { get; set; }
 }
