@@ -238,10 +238,10 @@ public class MainGameScript : UnityEngine.MonoBehaviour
 			NewMissObject.transform.parent = MissObjects.transform.parent;
 			MissTextAnim.SetTrigger( "Click" );
 			MissTextLink.text = MissesNow.ToString();
-			float HexNow = 5 * MissesNow;
-			HexNow = HexNow / 100;
-			HexNow *= 0.4f;
-			MissTextLink.color = UnityEngine.Color.HSVToRGB( HexNow, 1f, 1f );
+			float HueNow = 5 * MissesNow;
+			HueNow = HueNow / 100;
+			HueNow *= 0.4f;
+			MissTextLink.color = UnityEngine.Color.HSVToRGB( HueNow, 1f, 1f );
 			StartCoroutine( DestroyAfterTime( 2, NewMissObject ) );
 		}
 		if ( MissesNow <= 0 )
