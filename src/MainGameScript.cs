@@ -232,8 +232,8 @@ public class MainGameScript : UnityEngine.MonoBehaviour
 		{
 			MissesNow -= 1;
 			UnityEngine.GameObject NewMissObject = UnityEngine.GameObject.Instantiate( MissObjects, MissObjects.transform );
-			NewMissObject.transform.localPosition = new UnityEngine.Vector3( 0f, 0f, 0f );
-			NewMissObject.transform.localScale = new UnityEngine.Vector3( 1f, 1f, 1f );
+			NewMissObject.transform.localPosition = UnityEngine.Vector3.zero;
+			NewMissObject.transform.localScale = UnityEngine.Vector3.one;
 			NewMissObject.SetActive( true );
 			NewMissObject.transform.parent = MissObjects.transform.parent;
 			MissTextAnim.SetTrigger( "Click" );

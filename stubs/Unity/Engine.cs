@@ -246,6 +246,8 @@ namespace UnityEngine
 			y = Y;
 			z = Z;
 		}
+		public static Vector3 zero => new( 0f, 0f, 0f );
+		public static Vector3 one => new( 1f, 1f, 1f );
 		public static Vector3 operator +( Vector3 A, Vector3 B ) => new( A.x + B.x, A.y + B.y, A.z + B.z );
 		public static Vector3 operator -( Vector3 A, Vector3 B ) => new( A.x - B.x, A.y - B.y, A.z - B.z );
 		public static float Distance( Vector3 A, Vector3 B )
