@@ -11,7 +11,7 @@ public class AnimationSpeed : UnityEngine.MonoBehaviour
 		SpeedNow = UnityEngine.Random.Range( MinSpeed, MaxSpeed );
 		if ( AnimLink == null )
 		{
-			AnimLink = base.gameObject.GetComponent( typeof( UnityEngine.Animator ) ) as UnityEngine.Animator;
+			AnimLink = gameObject.GetComponent( typeof( UnityEngine.Animator ) ) as UnityEngine.Animator;
 		}
 		if ( !RandomSpeed )
 		{
