@@ -112,11 +112,11 @@ namespace UnityEngine
 		Transform Parent;
 		internal List<Transform> Children = new();
 		public Vector3 localPosition;
-		public Vector3 localScale = new( 1, 1, 1 );
+		public Vector3 localScale = Vector3.one;
 		public Vector3 position
 		{
-			get => ( Parent == null ? new Vector3() : Parent.position ) + localPosition;
-			set => localPosition = value - ( Parent == null ? new Vector3() : Parent.position );
+			get => ( Parent == null ? Vector3.zero : Parent.position ) + localPosition;
+			set => localPosition = value - ( Parent == null ? Vector3.zero : Parent.position );
 		}
 		// Setting the parent keeps the world position.
 		public Transform parent
