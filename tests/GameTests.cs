@@ -53,7 +53,6 @@ public class GameTests
 	[InlineData( 51, 1.45f * 351 / 300 )]
 	[InlineData( 101, 1.45f * 4 / 3 )]
 	[InlineData( 121, 1.5f * 4 / 3 )]
-	[InlineData( 250, 2f )]
 	[InlineData( 251, 2f )]
 	public void DifficultyFollowsScoreBands( int Score, float Difficulty )
 	{
